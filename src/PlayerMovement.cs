@@ -115,11 +115,11 @@ public class PlayerMovement : MonoBehaviour
                     }
 
                     currentTile = tileMoving;
+                    yield break;
                 }
             }
         }
 
-        // Also reached after a successful move, since nothing returns early.
         if (obsHit.collider != null)
         {
             Debug.Log(" Watch out , an obstacle  has been detected, cannot move in this direction.");
