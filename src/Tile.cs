@@ -64,7 +64,7 @@ public class Tile : MonoBehaviour
 
         // Desert past Six or Icy below One leaves the table range, so the tile is destroyed
         // instead of indexing _patterns.
-        if (currentNumber > TileNumber.Six || currentNumber < 0)
+        if (currentNumber > TileNumber.Six || currentNumber < TileNumber.One)
         {
             Destroy(gameObject);
         }
@@ -81,7 +81,7 @@ public class Tile : MonoBehaviour
     }
     public bool IsAccessible()
     {
-        return gameObject != null && (int)currentNumber >= 0 && (int)currentNumber <= 5;
+        return gameObject != null && currentNumber >= TileNumber.One && currentNumber <= TileNumber.Six;
     }
 
     private void UpdateObstacles()
