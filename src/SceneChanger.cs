@@ -59,7 +59,7 @@ public class SceneChanger : MonoBehaviour
         else
         {
             
-            SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex + 1);
+            SceneManager.LoadScene(nextSceneIndex);
         }
 
 
