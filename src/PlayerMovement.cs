@@ -77,13 +77,13 @@ public class PlayerMovement : MonoBehaviour
             if (tileHit.collider != null)
             {
                 Debug.Log(tileHit.collider.name + "the  raycast found the tile we about to moveee tooo");
-                Tile tileMoving = tileHit.collider.GetComponent<Tile>();
-                if (tileMoving != null && tileMoving.IsAccessible())
+                Tile targetTile = tileHit.collider.GetComponent<Tile>();
+                if (targetTile != null && targetTile.IsAccessible())
                 {
                     // Shifts the history before moving, so secondLastTile holds the tile entered
                     // two steps ago.
                     secondLastTile = lastTile;
-                    lastTile = tileMoving;
+                    lastTile = targetTile;
                     isMoving = true;
                     float timeElapsed = 0;
                     origPos = transform.position;
@@ -104,7 +104,7 @@ public class PlayerMovement : MonoBehaviour
 
                     // Stepping onto the same tile neither changes it nor raises the sea marker;
                     // currentTile must be assigned in the Inspector before the first move.
-                    if (tileMoving != currentTile)
+                    if (targetTile != currentTile)
                     {
                         currentTile.OnPlayerLeave();
                         treeCounter++;
@@ -114,7 +114,7 @@ public class PlayerMovement : MonoBehaviour
                         Debug.Log("yesss it workkssss!!!");
                     }
 
-                    currentTile = tileMoving;
+                    currentTile = targetTile;
                     yield break;
                 }
             }
